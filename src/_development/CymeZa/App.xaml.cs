@@ -32,7 +32,7 @@ namespace CymeZa
 
                 try
                 {
-                    await SimDispenserService.Instance.startupDispenser();
+                    await Task.Run(() => SimDispenserService.Instance.startupDispenser());
                 }
                 catch (Exception) 
                 { 
