@@ -21,12 +21,12 @@ namespace CymeZa.Views
     {
         // Campi esistenti
         private readonly MainViewModel _viewModel;
-        private static string contactUrl = "https://shop.carrier.example/process/contacts";
+        private static string contactUrl = "https://shop.operator.example/process/contacts";
         private static string offerUrl = ConfigurationManager.AppSettings["DealerUrl"];
-        private static string activeSimUrl = "https://attiva.carrier.example";
-        private static string simCheckUrl = "https://shop.carrier.example/attiva/sim-check";
-        private static string customerUrl = "https://shop.carrier.example/process/customer";
-        private static string paymentMethod = "https://shop.carrier.example/process/payment-method";
+        private static string activeSimUrl = "https://attiva.operator.example";
+        private static string simCheckUrl = "https://shop.operator.example/attiva/sim-check";
+        private static string customerUrl = "https://shop.operator.example/process/customer";
+        private static string paymentMethod = "https://shop.operator.example/process/payment-method";
 
         private int _hiddenClickCount = 0;
         private DateTime _lastHiddenClick = DateTime.Now;
