@@ -111,8 +111,6 @@ namespace F32WLib
 
         public int Dispense()
         {
-            if (!IsConnected)
-                return ErrNotConnected;
             int ret = MoveCardToICCPos();
             return ret != 0 ? ret : Eject();
         }
