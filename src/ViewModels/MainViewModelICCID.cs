@@ -153,7 +153,7 @@ public class MainViewModel : INotifyPropertyChanged
                     try
                     {
                         await DispenseSIMCard();
-                        simEjectingWindow.Hide();
+                        simEjectingWindow.Close();
                         SimReadyMessageBox readySim = new SimReadyMessageBox(Application.Current.MainWindow, $"Ritirare la SIM");
                         readySim.ShowDialog();
 
@@ -198,11 +198,11 @@ public class MainViewModel : INotifyPropertyChanged
 
                 if (isPhysicalSIM == 1)
                 {
-                    InjectCFICCIDandClickForward2(codiceFiscale, ICCID);
+                    await InjectCFICCIDandClickForward2(codiceFiscale, ICCID);
                 }
                 else
                 {
-                    InjectCF(codiceFiscale);
+                    await InjectCF(codiceFiscale);
                 }
 
                 loadingWindow.Close();
@@ -296,7 +296,7 @@ public class MainViewModel : INotifyPropertyChanged
 
     }
 
-    private async void InjectCFICCIDandClickForward2(string codiceFiscale, string iccid)
+    private async Task InjectCFICCIDandClickForward2(string codiceFiscale, string iccid)
     {
         try
         {
@@ -312,7 +312,7 @@ public class MainViewModel : INotifyPropertyChanged
 
     }
 
-    private async void InjectCF(string codiceFiscale)
+    private async Task InjectCF(string codiceFiscale)
     {
         try
         {

@@ -29,6 +29,7 @@ namespace CymeZa.Views
                 Interval = TimeSpan.FromSeconds(1)
             };
             _timer.Tick += Timer_Tick;
+            Closed += (_, __) => _timer.Stop();
         }
 
         public void Start()

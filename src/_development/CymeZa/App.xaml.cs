@@ -34,8 +34,9 @@ namespace CymeZa
                 {
                     await Task.Run(() => SimDispenserService.Instance.startupDispenser());
                 }
-                catch (Exception) 
-                { 
+                catch (Exception ex)
+                {
+                    LoggerService.Error(ex, "[App] Errore in fase di avvio del dispenser: " + ex.Message);
                 }
             }
             catch (Exception)

@@ -39,7 +39,7 @@ namespace CymeZa.Views
             InitializeComponent();
             InitFooterInfo();
 
-            var hwnd = new WindowInteropHelper(this).Handle;
+            var hwnd = new WindowInteropHelper(this).EnsureHandle();
             const int FEEDBACK = 1;
             const int BOUNCE = 2;
             uint mode = FEEDBACK | BOUNCE;
@@ -78,9 +78,9 @@ namespace CymeZa.Views
 
 
             // Prima di navigare verso la pagina remota, forziamo dimensioni full-screen / panico click
-            try
+            Loaded += async (s, e) =>
             {
-                Loaded += async (s, e) =>
+                try
                 {
                     Top = 0;
                     Left = 0;
@@ -111,7 +111,9 @@ namespace CymeZa.Views
                         if (args.PermissionKind == Microsoft.Web.WebView2.Core.CoreWebView2PermissionKind.Camera ||
                             args.PermissionKind == Microsoft.Web.WebView2.Core.CoreWebView2PermissionKind.Microphone)
                         {
-                            args.State = Microsoft.Web.WebView2.Core.CoreWebView2PermissionState.Allow;
+                            args.State = IsKnownOrigin(args.Uri)
+                                ? Microsoft.Web.WebView2.Core.CoreWebView2PermissionState.Allow
+                                : Microsoft.Web.WebView2.Core.CoreWebView2PermissionState.Deny;
                         }
                     };
 
@@ -122,33 +124,33 @@ namespace CymeZa.Views
                       })();
                     ");
 
-                    if (!_viewModel.IsInternetAvailable)
+                    if (!_viewModel.IsInternetAvailable && _noConnectionWindow == null)
                     {
                         _noConnectionWindow = new NoConnectionWindow(this);
                         _noConnectionWindow.Show();
                     }
-                };
-
-                // Intercetta i tasti di ricarica pagina (F5, Ctrl+R)
-                PreviewKeyDown += (s, e) =>
+                }
+                catch (Exception ex)
                 {
-                    if (e.Key == Key.F5 ||
-                        (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.R))
+                    LoggerService.Error(ex, "[MainWindow] Errore in fase di inizializzazione: " + ex.Message);
+                    FatalError error = new FatalError(System.Windows.Application.Current.MainWindow);
+                    error.GoHomeRequested += (s, args) =>
                     {
-                        e.Handled = true;
-                    }
-                };
-            }
-            catch (Exception ex)
+                        Browser.CoreWebView2.Navigate(offerUrl);
+                    };
+                    error.ShowDialog();
+                }
+            };
+
+            // Intercetta i tasti di ricarica pagina (F5, Ctrl+R)
+            PreviewKeyDown += (s, e) =>
             {
-                LoggerService.Error(ex, "[MainWindow] Errore in fase di inizializzazione: " + ex.Message);
-                FatalError error = new FatalError(System.Windows.Application.Current.MainWindow);
-                error.GoHomeRequested += (s, args) =>
+                if (e.Key == Key.F5 ||
+                    (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.R))
                 {
-                    Browser.CoreWebView2.Navigate(offerUrl);
-                };
-                error.ShowDialog();
-            }
+                    e.Handled = true;
+                }
+            };
         }
 
         private void InitFooterInfo()
