@@ -19,6 +19,7 @@ namespace CymeZa.Models
         private bool _isInternetAvailable;
         private readonly string _testUrl;
         private readonly TimeSpan _timeout = TimeSpan.FromSeconds(5);
+        private readonly System.Threading.SemaphoreSlim _checkLock = new System.Threading.SemaphoreSlim(1, 1);
 
         public event EventHandler<bool> ConnectivityChanged;
 
@@ -43,22 +44,32 @@ namespace CymeZa.Models
                 AutoReset = true
             };
             _timer.Elapsed += async (s, e) => await CheckInternetAsync();
-
-            // Rimanere in ascolto degli eventi sulla variazione della rete
-            NetworkChange.NetworkAvailabilityChanged += async (s, e) => await CheckInternetAsync();
         }
         public void Start()
         {
+            // Rimanere in ascolto degli eventi sulla variazione della rete
+            NetworkChange.NetworkAvailabilityChanged += OnNetworkAvailabilityChanged;
             _timer.Start();
             _ = CheckInternetAsync();
         }
         public void Stop()
         {
+            NetworkChange.NetworkAvailabilityChanged -= OnNetworkAvailabilityChanged;
             _timer.Stop();
         }
+        private async void OnNetworkAvailabilityChanged(object? s, NetworkAvailabilityEventArgs e) => await CheckInternetAsync();
         private async Task CheckInternetAsync()
         {
-            IsInternetAvailable = await HasInternetAccess();
+            // Una verifica alla volta: un risultato vecchio non sovrascrive uno più recente
+            await _checkLock.WaitAsync();
+            try
+            {
+                IsInternetAvailable = await HasInternetAccess();
+            }
+            finally
+            {
+                _checkLock.Release();
+            }
         }
 
         private async Task<bool> HasInternetAccess()

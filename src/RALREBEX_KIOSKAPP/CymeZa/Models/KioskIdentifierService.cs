@@ -16,7 +16,7 @@ namespace CymeZa.Models
         public static void SetKioskIdentifier()
         {
             var iniPath = GetIniFilePath();
-            string kiosk;
+            string kiosk = null;
             if (File.Exists(iniPath))
             {
                 LoggerService.Info($"cartella ini trovata ({iniPath}), recupero KioskId");
@@ -26,9 +26,9 @@ namespace CymeZa.Models
                       .Trim();
                 LoggerService.Info($"KioskId recuperato: {kiosk}");
             }
-            else
+            if (string.IsNullOrWhiteSpace(kiosk))
             {
-                LoggerService.Info("cartella ini non trovata, creo un nuovo KioskId");
+                LoggerService.Info("KioskId non trovato nel file ini, creo un nuovo KioskId");
                 kiosk = GetMacAddress();
                 if (string.IsNullOrWhiteSpace(kiosk))
                     throw new InvalidOperationException("MAC address non trovato.");

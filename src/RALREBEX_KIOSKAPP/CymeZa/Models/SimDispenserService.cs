@@ -251,6 +251,8 @@ namespace CymeZa.Models
                     throw new InconsistentStateException(ReportF31Error(ret));
                 }
             }
+            if (!pb_CardDetected)
+                throw new NoSimException("[iccPowerOn] Nessuna SIM rilevata nel lettore ICCID");
         }
 
         private byte[] StringToByteArray(String hex)
