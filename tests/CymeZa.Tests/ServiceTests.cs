@@ -2,6 +2,7 @@ using System.Configuration;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using CymeZa.Logging;
 using CymeZa.Models;
 using CymeZa.Models.MQTT_Messages;
@@ -116,5 +117,19 @@ public class ServiceTests
         string qr = ScriptFactory.generateQrCode("RSS MRA/80", "12345", "https://shop.operator.example/offers/PV'1");
         Assert.Contains("'https://shop.sim-kiosk.example/attiva/sim-check?cf=RSS%20MRA%2F80&iccid=12345'", qr);
         Assert.Contains(@"'https://shop.operator.example/offers/PV\'1'", qr);
+    }
+
+    [Fact]
+    public void ExitButtonCarriesTheClassItsClickHandlerSeeks()
+    {
+        foreach (var script in new[] { ScriptFactory.removeBackButton, ScriptFactory.removeBackButtonNew })
+        {
+            Assert.Contains("querySelector('button.sb-button-exit')", script);
+            string tag = Regex.Match(script, "<button[^>]*>").Value;
+            var attributes = Regex.Matches(tag, @"([\w-]+)=(?:""([^""]*)""|'([^']*)')")
+                .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value + m.Groups[3].Value);
+            Assert.Equal("sb-button-exit", attributes.GetValueOrDefault("class"));
+            Assert.EndsWith("cursor: pointer;", attributes["style"].Trim());
+        }
     }
 }

@@ -1022,7 +1022,7 @@ window.OnlyCFscriptInjected = true;
                     exitButtonWrapper.className = 'sb-actions__item';
 
                     let exitButtonHtml = `
-                        <button  type='button' style='width: 182px;
+                        <button class=""sb-button-exit"" type='button' style=""width: 182px;
                             height: 48px;
                             padding: 12px 0;
                             border: 1px solid #038123;
@@ -1035,7 +1035,7 @@ window.OnlyCFscriptInjected = true;
                             align-items: center;
                             justify-content: center;
                             gap: 10px;
-                            cursor: pointer;'>
+                            cursor: pointer;"">
                             Esci
                         </button>
                     `;
