@@ -40,9 +40,9 @@ namespace CymeZa.Views
             InitFooterInfo();
 
             var hwnd = new WindowInteropHelper(this).EnsureHandle();
-            const int FEEDBACK = 1;
-            const int BOUNCE = 2;
-            uint mode = FEEDBACK | BOUNCE;
+            const int TWF_FINETOUCH = 1;
+            const int TWF_WANTPALM = 2;
+            uint mode = TWF_FINETOUCH | TWF_WANTPALM;
             TouchInjection.RegisterTouchWindow(hwnd, mode);
 
             _connectivityService = new ConnectivityService(offerUrl);
