@@ -19,7 +19,6 @@ namespace CymeZa.Views
     /// </summary>
     public partial class MainWindow : Window
     {
-        // Campi esistenti
         private readonly MainViewModel _viewModel;
         private static string contactUrl = "https://shop.operator.example/process/contacts";
         private static string offerUrl = ConfigurationManager.AppSettings["DealerUrl"];
@@ -100,7 +99,7 @@ namespace CymeZa.Views
                     string userAgent = JsonSerializer.Deserialize<string>(await Browser.ExecuteScriptAsync("navigator.userAgent"));
                     userAgent += "/RetailKiosk";
                     Browser.CoreWebView2.Settings.UserAgent = userAgent;
-                    var result = Browser.ExecuteScriptAsync(ScriptFactory.exitHotspotScript);
+                    _ = Browser.ExecuteScriptAsync(ScriptFactory.exitHotspotScript);
 
                     Browser.CoreWebView2.NavigationCompleted += Browser_NavigationCompleted;
                     Browser.CoreWebView2.HistoryChanged += Browser_HistoryChanged;
