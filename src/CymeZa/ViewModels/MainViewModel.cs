@@ -53,11 +53,11 @@ public class MainViewModel : INotifyPropertyChanged
     private static string contrattoUrl = "https://attiva.operator.example/?hash=";
     private static string customerUrl = "https://shop.operator.example/process/customer";
 
-    private static string paymentMethod = "https://shop.operator.example/process/payment-method";
+    private static string paymentMethodUrl = "https://shop.operator.example/process/payment-method";
 
     private LoadingWindow loadingWindow;
     private SimEjecting simEjectingWindow;
-    private NoPhysicalSim noSimWondow;
+    private NoPhysicalSim noSimWindow;
 
     public MainViewModel(WebView2 webView, IConnectivityService connectivityService)
     {
@@ -211,7 +211,7 @@ public class MainViewModel : INotifyPropertyChanged
 
 
             /* Cambia il testo del pulsante consegna con 'Invia contratto tramite' */
-            else if (url.StartsWith(paymentMethod, StringComparison.OrdinalIgnoreCase))
+            else if (url.StartsWith(paymentMethodUrl, StringComparison.OrdinalIgnoreCase))
             {
                 ChangePaymentLabelButtonScript();
             }
@@ -361,7 +361,7 @@ public class MainViewModel : INotifyPropertyChanged
         ShowWaitWindowAndThenInject();
     }
 
-    /* Invocato dalla ChaiosWeb quando si ottengono gli stati desiderati dell'applicazione */
+    /* Invocato dalla WebView2 quando si ottengono gli stati desiderati dell'applicazione */
     public async void OnMessageFromWeb(string message)
     {
         string url = _webView.Source?.ToString();
@@ -520,14 +520,14 @@ public class MainViewModel : INotifyPropertyChanged
     {
         var waitWin = new WaitActivationWindow(Application.Current.MainWindow);
 
-        // 2) Gestisco quando la waitWin è pronta (Loaded) per far partire il download
+        // Gestisco quando la waitWin è pronta (Loaded) per far partire il download
         waitWin.Loaded += (_, __) =>
         {
             // Partono subito, dato che la finestra di attesa è già visibile
             waitWin.Start();
         };
 
-        // 3) Quando waitWin si chiude (o errore o auto-close), creo il success
+        // Quando waitWin si chiude (o errore o auto-close), creo il success
         bool successWebView = waitWin.ShowDialog() ?? false;
         if (successWebView)
         {

@@ -25,7 +25,7 @@ namespace CymeZa.Views
         private static string activeSimUrl = "https://attiva.operator.example";
         private static string simCheckUrl = "https://shop.operator.example/attiva/sim-check";
         private static string customerUrl = "https://shop.operator.example/process/customer";
-        private static string paymentMethod = "https://shop.operator.example/process/payment-method";
+        private static string paymentMethodUrl = "https://shop.operator.example/process/payment-method";
 
         private int _hiddenClickCount = 0;
         private DateTime _lastHiddenClick = DateTime.Now;
@@ -323,7 +323,7 @@ namespace CymeZa.Views
                 return false;
             }
 
-            foreach (var known in new[] { offerUrl, contactUrl, activeSimUrl, simCheckUrl, customerUrl, paymentMethod })
+            foreach (var known in new[] { offerUrl, contactUrl, activeSimUrl, simCheckUrl, customerUrl, paymentMethodUrl })
             {
                 if (Uri.TryCreate(known, UriKind.Absolute, out var k) &&
                     Uri.Compare(k, src, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0)
