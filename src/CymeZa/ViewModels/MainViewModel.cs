@@ -343,7 +343,7 @@ public class MainViewModel : INotifyPropertyChanged
 
     private async void ChangePaymentLabelButtonScript()
     {
-        const string jsOffers = "window.ChangePaymentLabeScripttInjected === true;";
+        const string jsOffers = "window.ChangePaymentLabelScriptInjected === true;";
         string resultKey = await _webView.ExecuteScriptAsync(jsOffers);
 
         if (resultKey != null && !resultKey.ToLower().Contains("true"))

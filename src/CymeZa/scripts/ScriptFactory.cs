@@ -1334,7 +1334,7 @@ window.OnlyCFscriptInjected = true;
             ";
         public static string ChangePaymentLabelScript = @"
         (function() {
-            window.ChangePaymentLabeScripttInjected = true;
+            window.ChangePaymentLabelScriptInjected = true;
             const paymentBtn = document.querySelector('button.wt-button.wt-button--primary[type=""submit""]');
             if(paymentBtn){
                  paymentBtn.textContent = 'Acquista';
