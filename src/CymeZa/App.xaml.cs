@@ -115,7 +115,7 @@ namespace CymeZa
         {
             try
             {
-                LoggerService.Fatal((Exception)e.Exception, "UnobservedTaskException - l'app verrà chiusa");
+                LoggerService.Fatal(e.Exception, "UnobservedTaskException - l'app verrà chiusa");
 
                 LoggerService.Close();
             }
