@@ -61,11 +61,11 @@ namespace CymeZa.Models
         public void checkStatus()
         {
             LoggerService.Info("[checkStatus] Verifica dello stato del dispenser");
-            F32CardStatus cardStaus = (F32CardStatus)0;
-            F32HopperStatus hopperStatus = (F32HopperStatus)0;
-            F32BinStatus binStatus = (F32BinStatus)0;
+            F32CardStatus cardStatus = default;
+            F32HopperStatus hopperStatus = default;
+            F32BinStatus binStatus = default;
 
-            int ret = _device.GetStatus(ref cardStaus, ref hopperStatus, ref binStatus);
+            int ret = _device.GetStatus(ref cardStatus, ref hopperStatus, ref binStatus);
             if (ret != 0)
             {
                 LoggerService.Warn("[checkStatus] Il dispenser si trova in uno stato inconsistente");
@@ -77,7 +77,7 @@ namespace CymeZa.Models
                 // HOPPER VUOTO
                 case F32HopperStatus.F32Hopper_Empty:
                     //Ma i contenitori sono pieni?
-                    switch (cardStaus)
+                    switch (cardStatus)
                     {
                         //i contenitori sono vuoti
                         case F32CardStatus.F32Card_Empty:
