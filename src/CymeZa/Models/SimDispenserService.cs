@@ -54,7 +54,7 @@ namespace CymeZa.Models
             if (ret != 0)
             {
                 LoggerService.Error($"[connect] Connessione alla porta {comPort} fallita");
-                throw new InconsistentStateException(ReportF31Error(ret));
+                throw new InconsistentStateException(ReportF32Error(ret));
             }
             LoggerService.Info($"[connect] Connessione alla porta {comPort}avvenuta correttamente");
         }
@@ -69,7 +69,7 @@ namespace CymeZa.Models
             if (ret != 0)
             {
                 LoggerService.Warn("[checkStatus] Il dispenser si trova in uno stato inconsistente");
-                throw new InconsistentStateException(ReportF31Error(ret));
+                throw new InconsistentStateException(ReportF32Error(ret));
             }
 
             switch (hopperStatus)
@@ -112,8 +112,8 @@ namespace CymeZa.Models
             int ret = _device.Reset(F32ResetAction.F32Reset_None, ref report);
             if (ret != 0)
             {
-                LoggerService.Warn($"[reset] Errore nella funzione reset {ReportF31Error(ret)}");
-                throw new InconsistentStateException(ReportF31Error(ret));
+                LoggerService.Warn($"[reset] Errore nella funzione reset {ReportF32Error(ret)}");
+                throw new InconsistentStateException(ReportF32Error(ret));
 
             }
             LoggerService.Info("[reset] Azione di reset eseguita correttamente");
@@ -131,7 +131,7 @@ namespace CymeZa.Models
                 if (ret != 0)
                 {
                     LoggerService.Warn($"[moveCartToICCID] Secondo tentativo: Errore nello spostamento dell Sim nel lettore ICCID");
-                    throw new InconsistentStateException(ReportF31Error(ret));
+                    throw new InconsistentStateException(ReportF32Error(ret));
                 }
                 else
                     LoggerService.Info("[moveCartToICCID] Spostamento dell Sim nel lettore ICCID avvenuto correttamente al secondo tentativo");
@@ -150,7 +150,7 @@ namespace CymeZa.Models
             if (ret != 0)
             {
                 LoggerService.Warn($"[executeCommand] Errore nella esecuzione del comando {command}");
-                throw new InconsistentStateException(ReportF31Error(ret));
+                throw new InconsistentStateException(ReportF32Error(ret));
             }
 
             if (isICCID)
@@ -181,7 +181,7 @@ namespace CymeZa.Models
                 if (ret != 0)
                 {
                     LoggerService.Debug($"i= {t_B_I_Loop.ToString()} - ret = {ret}");
-                    throw new InconsistentStateException(ReportF31Error(ret));
+                    throw new InconsistentStateException(ReportF32Error(ret));
                 }
 
                 if (t_B_I_Loop == 0)
@@ -248,7 +248,7 @@ namespace CymeZa.Models
                 if (ret != 0)
                 {
                     LoggerService.Warn("[iccPowerOn] Secondo tentativo di attivazione del sensore di lettura ICCID fallito");
-                    throw new InconsistentStateException(ReportF31Error(ret));
+                    throw new InconsistentStateException(ReportF32Error(ret));
                 }
             }
             if (!pb_CardDetected)
@@ -276,7 +276,7 @@ namespace CymeZa.Models
 
         
         #region utils
-        private string ReportF31Error(int ret)
+        private string ReportF32Error(int ret)
         {
             return F32WDevice.err2str(ret);
         }
