@@ -21,7 +21,7 @@ namespace CymeZa.Models
             {
                 LoggerService.Info($"cartella ini trovata ({iniPath}), recupero KioskId");
                 kiosk = File.ReadAllLines(iniPath)
-                      .FirstOrDefault(l => l.StartsWith("KioskId="))?
+                      .FirstOrDefault(l => l.StartsWith($"{IniKey}="))?
                       .Split('=')[1]
                       .Trim();
                 LoggerService.Info($"KioskId recuperato: {kiosk}");
@@ -34,7 +34,7 @@ namespace CymeZa.Models
                     throw new InvalidOperationException("MAC address non trovato.");
 
                 Directory.CreateDirectory(Path.GetDirectoryName(iniPath));
-                File.WriteAllText(iniPath, $"KioskId={kiosk}");
+                File.WriteAllText(iniPath, $"{IniKey}={kiosk}");
             }
             SaveTopicToAppConfig($"wind/sensors/system/{kiosk}");
         }
