@@ -12,7 +12,7 @@ namespace CymeZa.Views
         public DispenserErrorWindow()
         {
             InitializeComponent();
-            Loaded += async (s, e) =>
+            Loaded += (s, e) =>
             {
                 Top = 0;
                 Left = 0;
