@@ -5,7 +5,6 @@ namespace CymeZa.Views
 {
     public partial class GenericErrorWindow : Window
     {
-        // const => tipizzata ed è già compile-time constant
         private const string CompatUrl = "https://carrier.example/supporto/diventare-cliente/esim/" +
                                          "quali-smartphone-sono-compatibili-con-le-esim";
 

@@ -15,7 +15,7 @@ namespace CymeZa.Views
             this.Owner = owner;
             this.WindowStartupLocation = WindowStartupLocation.Manual;
 
-            // Sovrapponi test rightamente dimensioni e posizione a owner
+            // Sovrapponi esattamente dimensioni e posizione a owner
             this.Left = owner.Left;
             this.Top = owner.Top;
             this.Width = owner.ActualWidth;

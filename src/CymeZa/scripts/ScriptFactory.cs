@@ -567,7 +567,7 @@ window.OnlyCFscriptInjected = true;
             })();";
         }
 
-        #region PAGina di stampa codice a barre
+        #region Pagina di stampa codice a barre
         public static string generateQrCode(
             string CF,
             string ICCID,
