@@ -41,7 +41,7 @@ namespace CymeZa.Views
         {
             _seconds--;
             MessageText.Text = $"Attendere {_seconds} secondi...";
-            Progress.Value = 20 - _seconds;
+            Progress.Value = Progress.Maximum - _seconds;
 
             if (_seconds <= 0)
             {
